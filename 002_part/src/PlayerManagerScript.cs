@@ -158,7 +158,7 @@ public class PlayerManagerScript : MonoBehaviour {
 		attributes[MAXRESISTANCE_ATTRIBUTES_INDEX] = 100;
 		attributes[MAXSPEED_ATTRIBUTES_INDEX] = 1;
 		
-		nick = ((GameManagerScript)GameObject.Find("GameManager").GetComponent(typeof(GameManagerScript))).getUser();
+		nick = ((GameManager)GameObject.Find("GameManager").GetComponent(typeof(GameManager))).getUser();
 		
 		yield return StartCoroutine("COReadAttributes_DB");
 		setAttributes();
