@@ -30,16 +30,17 @@ public static class Game {
 	public static void act(string line){
 		try {
 			Match m = Regex.Match(line.Trim(), @"^(?:show (\w+)|(\w+)\.(\w+)\s*(?:=\s*(.*)|\((.*)\)))$");
+			string name = m.Groups[1].Value + m.Groups[2].Value; // the object, after "show" or before the dot
 			if(!m.Success){
 				Console.WriteLine("?");
 			}else if(m.Groups[1].Value == "RenderSettings"){
 				Console.WriteLine("ambientIntensity = " + text(RenderSettings.ambientIntensity));
-			}else if(GameObject.Find(m.Groups[1].Value + m.Groups[2].Value) is GameObject o){
+			}else if(GameObject.Find(name) is GameObject o){
 				if(m.Groups[1].Success) show(o);
 				else if(m.Groups[4].Success) set(o, m.Groups[3].Value, m.Groups[4].Value.Trim());
 				else call(o, m.Groups[3].Value, m.Groups[5].Value);
 			}else{
-				Console.WriteLine("no object " + m.Groups[1].Value + m.Groups[2].Value);
+				Console.WriteLine("no object " + name);
 			}
 		} catch(Exception e){
 			Console.WriteLine((e.InnerException ?? e).Message);
