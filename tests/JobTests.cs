@@ -109,6 +109,10 @@ public class JobTests : IClassFixture<JobTests.Server> {
 
 	[Fact]
 	public void higherScoreBecomesTheHighscore() {
+		play("GameManager.continueNextLevel()", "GameManager.setTempScore(40)");
+		gm.checkScore(); // a guest's game: the server has no highscore for it
+		Assert.Equal(40, gm.score);
+		Game.load();
 		newAccount("gina");
 		play("GameManager.setTempScore(40)", "GameManager.checkScore()", "GameManager.getHighscore()");
 		Assert.Equal("Highscore: 40", text("HighScoreText"));

@@ -207,7 +207,13 @@ public class GameManager : MonoBehaviour {
 	}
 
 	public void checkScore(){
-		if(score > int.Parse(getHighscore())){
+		StartCoroutine(COcheckScore());
+	}
+
+	IEnumerator COcheckScore(){
+		tmpform=null;
+		yield return StartCoroutine(COgetHighscore());
+		if(tmpform!=null && score > int.Parse(tmpform)){
 			updateHighscore(score);
 			score=-1;
 		}
