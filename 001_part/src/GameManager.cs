@@ -493,9 +493,8 @@ public class GameManager : MonoBehaviour {
 	public void registerUser(){
 		if(nickUI.text.Equals(string.Empty) || passUI.text.Equals(string.Empty) || mailUI.text.Equals(string.Empty) ){
 			msgUI.text="Username, mail or Password can't be empty";
-			if(passUI.text.Length < 4){
-				msgUI.text="Password too short";
-			}
+		}else if(passUI.text.Length < 4){
+			msgUI.text="Password too short";
 		}else if(!passUI.text.Equals(rpassUI.text)){
 			msgUI.text="Passwords don't match!";
 		}else{
@@ -526,9 +525,8 @@ public class GameManager : MonoBehaviour {
 	public void changePassword(){
 		if(passUI.text.Equals(string.Empty) || mailUI.text.Equals(string.Empty) ){
 			msgUI.text="Mail or Password can't be empty";
-			if(passUI.text.Length < 4){
-				msgUI.text="Password too short";
-			}
+		}else if(passUI.text.Length < 4){
+			msgUI.text="Password too short";
 		}else if(!passUI.text.Equals(rpassUI.text)){
 			msgUI.text="Passwords don't match!";
 		}else{
