@@ -121,7 +121,7 @@ public class PlayerManagerScript : MonoBehaviour {
 		WWW w = new WWW (URL_read_bank, form);
 		yield return w;
 	
-		if (!string.IsNullOrEmpty(w.error)) Debug.Log (w.error);
+		if (!string.IsNullOrEmpty(w.error)) { Debug.Log (w.error); w.Dispose(); }
 		else {	
 			int bankpd = 0;
 			bankpd = int.Parse(w.text);
