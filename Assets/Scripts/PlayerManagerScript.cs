@@ -25,39 +25,39 @@ public class PlayerManagerScript : MonoBehaviour {
 
 /* Functions */
 	public virtual void setMaxHealth() {
-		((PlayerStatsScript)GetComponent(typeof(PlayerStatsScript))).setMaxHealth((float)(attributes[MAXHEALTH_ATTRIBUTES_INDEX]));
+		GetComponent<PlayerStatsScript>().setMaxHealth(attributes[MAXHEALTH_ATTRIBUTES_INDEX]);
 	}
 	
 	public virtual void setMaxEnergy() {
-		((WeaponControllerScript)GetComponent(typeof(WeaponControllerScript))).setMaxEnergy(attributes[MAXENERGY_ATTRIBUTES_INDEX]);
+		GetComponent<WeaponControllerScript>().setMaxEnergy(attributes[MAXENERGY_ATTRIBUTES_INDEX]);
 	}
 	
 	public virtual void setMaxResistance() {
-		((PlayerControllerScript)GetComponent(typeof(PlayerControllerScript))).setMaxResistance((float)(attributes[MAXRESISTANCE_ATTRIBUTES_INDEX]));
+		GetComponent<PlayerControllerScript>().setMaxResistance(attributes[MAXRESISTANCE_ATTRIBUTES_INDEX]);
 	}
 	
 	public virtual void setMaxSpeed() {
-		((PlayerControllerScript)GetComponent(typeof(PlayerControllerScript))).setMaxSpeedRunning((float)(attributes[MAXSPEED_ATTRIBUTES_INDEX]));	
+		GetComponent<PlayerControllerScript>().setMaxSpeedRunning(attributes[MAXSPEED_ATTRIBUTES_INDEX]);	
 	}
 	
 	public virtual IEnumerator setMaxHealth_DB() {
 		yield return StartCoroutine("COReadAttributes_DB");
-		((PlayerStatsScript)GetComponent(typeof(PlayerStatsScript))).setMaxHealth((float)(attributes[MAXHEALTH_ATTRIBUTES_INDEX]));
+		GetComponent<PlayerStatsScript>().setMaxHealth(attributes[MAXHEALTH_ATTRIBUTES_INDEX]);
 	}	
 	
 	public virtual IEnumerator setMaxEnergy_DB() {
 		yield return StartCoroutine("COReadAttributes_DB");
-		((WeaponControllerScript)GetComponent(typeof(WeaponControllerScript))).setMaxEnergy(attributes[MAXENERGY_ATTRIBUTES_INDEX]);
+		GetComponent<WeaponControllerScript>().setMaxEnergy(attributes[MAXENERGY_ATTRIBUTES_INDEX]);
 	}
 	
 	public virtual IEnumerator setMaxResistance_DB() {
 		yield return StartCoroutine("COReadAttributes_DB");
-		((PlayerControllerScript)GetComponent(typeof(PlayerControllerScript))).setMaxResistance((float)(attributes[MAXRESISTANCE_ATTRIBUTES_INDEX]));
+		GetComponent<PlayerControllerScript>().setMaxResistance(attributes[MAXRESISTANCE_ATTRIBUTES_INDEX]);
 	}
 	
 	public virtual IEnumerator setMaxSpeed_DB() {
 		yield return StartCoroutine("COReadAttributes_DB");
-		((PlayerControllerScript)GetComponent(typeof(PlayerControllerScript))).setMaxSpeedRunning((float)(attributes[MAXSPEED_ATTRIBUTES_INDEX]));
+		GetComponent<PlayerControllerScript>().setMaxSpeedRunning(attributes[MAXSPEED_ATTRIBUTES_INDEX]);
 	}
 	
 	public virtual void setAttributes() {
@@ -104,7 +104,7 @@ public class PlayerManagerScript : MonoBehaviour {
 		else {	
 			string s = null;
 			s = w.text;
-			((UIScript)GetComponent(typeof(UIScript))).setBankPocketDots(s);		
+			GetComponent<UIScript>().setBankPocketDots(s);		
 		}
 		
 		w.Dispose();
@@ -129,16 +129,16 @@ public class PlayerManagerScript : MonoBehaviour {
 			
 			form = new WWWForm();
 			form.AddField("db_nick", this.nick);
-			form.AddField("db_pocketdots", (((PlayerStatsScript)GetComponent(typeof(PlayerStatsScript))).getPocketDots() + bankpd));			
+			form.AddField("db_pocketdots", GetComponent<PlayerStatsScript>().getPocketDots() + bankpd);			
 			w = new WWW (URL_save_bank, form);
 			yield return w;
 			if (!string.IsNullOrEmpty(w.error)) Debug.Log (w.error);
 			else {
 				if(w.text.Contains("1"))
 				{
-					if(!((MessageSystemScript)GameObject.Find("MessageSystem").GetComponent(typeof(MessageSystemScript))).isShowingMessage())
-						((MessageSystemScript)GameObject.Find("MessageSystem").GetComponent(typeof(MessageSystemScript))).showMessage(((MessageSystemScript)GameObject.Find("MessageSystem").GetComponent(typeof(MessageSystemScript))).makeMessage("PocketDots Saved !",((MessageSystemScript)GameObject.Find("MessageSystem").GetComponent(typeof(MessageSystemScript))).getIconByID(6)),0,7);
-					((PlayerStatsScript)GetComponent(typeof(PlayerStatsScript))).removePocketDots((uint)(((PlayerStatsScript)GetComponent(typeof(PlayerStatsScript))).getPocketDots()));		
+					if(!GameObject.Find("MessageSystem").GetComponent<MessageSystemScript>().isShowingMessage())
+						GameObject.Find("MessageSystem").GetComponent<MessageSystemScript>().showMessage(GameObject.Find("MessageSystem").GetComponent<MessageSystemScript>().makeMessage("PocketDots Saved !",GameObject.Find("MessageSystem").GetComponent<MessageSystemScript>().getIconByID(6)),0,7);
+					GetComponent<PlayerStatsScript>().removePocketDots((uint)GetComponent<PlayerStatsScript>().getPocketDots());		
 				}
 			}
 			
@@ -158,7 +158,7 @@ public class PlayerManagerScript : MonoBehaviour {
 		attributes[MAXRESISTANCE_ATTRIBUTES_INDEX] = 100;
 		attributes[MAXSPEED_ATTRIBUTES_INDEX] = 1;
 		
-		nick = ((GameManager)GameObject.Find("GameManager").GetComponent(typeof(GameManager))).getUser();
+		nick = GameObject.Find("GameManager").GetComponent<GameManager>().getUser();
 		
 		yield return StartCoroutine("COReadAttributes_DB");
 		setAttributes();
