@@ -376,7 +376,7 @@ public class GameManager : MonoBehaviour {
 		}else{
 			nick=nickUI.text;
 			pass=passUI.text;
-			Coroutine login= StartCoroutine(COLogin());
+			StartCoroutine(COLogin());
 		}
 	}
 

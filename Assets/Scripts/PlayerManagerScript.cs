@@ -82,8 +82,7 @@ public class PlayerManagerScript : MonoBehaviour {
 	
 		if (!string.IsNullOrEmpty(w.error)) Debug.Log (w.error);
 		else {	
-			string[] s = null;
-			s = w.text.Split(","[0]);
+			string[] s = w.text.Split(',');
 			for (int i = 0;i<s.Length;i++) attributes[i] = int.Parse(s[i]);
 			
 				
@@ -102,9 +101,7 @@ public class PlayerManagerScript : MonoBehaviour {
 	
 		if (!string.IsNullOrEmpty(w.error)) Debug.Log (w.error);
 		else {	
-			string s = null;
-			s = w.text;
-			GetComponent<UIScript>().setBankPocketDots(s);		
+			GetComponent<UIScript>().setBankPocketDots(w.text);		
 		}
 		
 		w.Dispose();
@@ -123,8 +120,7 @@ public class PlayerManagerScript : MonoBehaviour {
 	
 		if (!string.IsNullOrEmpty(w.error)) { Debug.Log (w.error); w.Dispose(); }
 		else {	
-			int bankpd = 0;
-			bankpd = int.Parse(w.text);
+			int bankpd = int.Parse(w.text);
 			w.Dispose();
 			
 			form = new WWWForm();
