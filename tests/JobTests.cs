@@ -9,7 +9,7 @@ using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-// The jobs of ../shared/JOBS.md, played through the start's scenes as a user types them,
+// Each of the game's jobs, played through the start's scenes as a user types them,
 // against the game server stand-in on a free loopback port, reached as the game's http proxy.
 public class JobTests : IClassFixture<JobTests.Server> {
 
